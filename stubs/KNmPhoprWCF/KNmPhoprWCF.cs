@@ -123,7 +123,7 @@ namespace KactusServer
 
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
-            Provider("AS_DataRequest", ProviderName, Data);
+            Provider("AS_DataRequest", ProviderName, (object)Data);
             return string.Join(",", Data);
         }
 
