@@ -8,7 +8,7 @@ namespace KactusDiscovery
 
         public ServiceWrapper(string address, string service)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress(address + service));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress(address + service));
             Channel = factory.CreateChannel();
         }
     }

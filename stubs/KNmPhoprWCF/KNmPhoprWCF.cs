@@ -27,7 +27,7 @@ namespace KactusServer
         public static ServiceHost Open(string address, string service)
         {
             ServiceHost host = new ServiceHost(typeof(KNmPhoprWCF), new Uri(address));
-            host.AddServiceEndpoint(typeof(IAppServerContract), new NetTcpBinding(SecurityMode.None), service);
+            host.AddServiceEndpoint(typeof(IAppServerContract), new NetTcpBinding(SecurityMode.Transport), service);
             host.Open();
             return host;
         }

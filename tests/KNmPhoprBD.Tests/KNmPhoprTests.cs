@@ -104,6 +104,9 @@ namespace KNmPhoprBD.Tests
             Assert.Equal(0, server.EjecutarSQL(new object[] { "update nmempl" }, out dataOut, out error));
             Assert.Equal(new object[] { "update nmempl" }, dataOut);
             Assert.Equal("", error);
+            Restart();
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "update nmcarg" }, out dataOut, out error)).Message);
+            Assert.DoesNotContain("nmcarg", LastCall());
         }
 
         [Fact]
@@ -132,6 +135,9 @@ namespace KNmPhoprBD.Tests
             Assert.Equal(new byte[] { 1, 2, 3 }, server.AS_ApplyUpdates("Nomina", new byte[] { 1, 2, 3 }, 0, out errors, ref ownerData));
             Assert.Equal(0, errors);
             Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("Nomina", null, 0, out errors, ref ownerData));
+            Restart();
+            Assert.Contains("TimeoutException", Assert.Throws<COMException>(() => server.AS_ApplyUpdates("Cargos", new byte[] { 4 }, 0, out errors, ref ownerData)).Message);
+            Assert.DoesNotContain("Cargos", LastCall());
         }
 
         [Fact]
@@ -180,10 +186,6 @@ namespace KNmPhoprBD.Tests
             object ownerData = null;
             object parameters = "420";
             Assert.Equal("Nomina: select (420)", server.AS_GetRecords("Nomina", -1, out recs, 0, "select", ref parameters, ref ownerData));
-            Restart();
-            object dataOut;
-            string error;
-            Assert.Equal(0, server.EjecutarSQL(new object[] { "update nmempl" }, out dataOut, out error));
             lock (KNmPhoprWCF.Log) Assert.Equal(" ProgramLogin [admin]", KNmPhoprWCF.Log[KNmPhoprWCF.Log.Count - 2]);
         }
 

@@ -54,15 +54,7 @@ namespace KNmPhoprBD
             }
             catch (TimeoutException timeoutEx)
             {
-                InicializaServer();
-
-                object result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (result != null)
-                {
-                    return result;
-                }
-                else { return DBNull.Value; }
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -555,13 +547,7 @@ namespace KNmPhoprBD
             }
             catch (TimeoutException timeoutEx)
             {
-                InicializaServer();
-                object[] Data = (object[])pDataIN;
-                object[] vDataOut;
-
-                int result = com.EjecutarSQL(Data, out vDataOut, out pStError);
-                pDataOUT = vDataOut;
-                return result;
+                throw new COMException(timeoutEx.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {
