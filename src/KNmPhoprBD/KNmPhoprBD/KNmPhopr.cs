@@ -16,8 +16,8 @@ namespace KNmPhoprBD
         private object g_data_out;
         private string g_Txterror;
 
-        private string g_valueA;
-        private string g_valueB;
+        private string g_address;
+        private string g_service;
 
         private String Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente"; 
 
@@ -271,7 +271,7 @@ namespace KNmPhoprBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_address, g_service);
 
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
             {
@@ -556,13 +556,13 @@ namespace KNmPhoprBD
            
         }
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string address, string service)
         {
             
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_address = address;
+            g_service = service;
             
-            com = new KactusDiscovery.ServiceWrapper<KNmPhoprBD.ServiceReference.IAppServerContract>(valueA, valueB).Channel;
+            com = new KactusDiscovery.ServiceWrapper<KNmPhoprBD.ServiceReference.IAppServerContract>(address, service).Channel;
 
 
         }
@@ -598,7 +598,7 @@ namespace KNmPhoprBD
     public interface IKNmPhopr
     {
 
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string address, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
