@@ -438,7 +438,6 @@ namespace KNmPhoprBD
 
                     com.BuscarPathProgramaArreglo(Data, pStParams, pStTipUsua, pStCodUsua, out vDataOut);
                     pDataOUT = vDataOut;
-                    return;
             }
             catch (FaultException fault)
             {
@@ -466,9 +465,7 @@ namespace KNmPhoprBD
             try
             {
                     object[] Data = (object[])pDataIN;
-                    int result = com.GenerarRMT(Data);
-
-                    return result;
+                    return com.GenerarRMT(Data);
                 
             }
             catch (FaultException fault)
